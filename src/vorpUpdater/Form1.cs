@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Windows.Forms;
+using vorpWebSetup.Properties;
 
 namespace vorpUpdater
 {
@@ -203,12 +204,12 @@ namespace vorpUpdater
             if (Directory.Exists(m_folderPath))
             {
                 m_webClient = new WebClient();
-                m_webClient.Credentials = new NetworkCredential(XorWithKey("Unable to create download temp directory. Aborting download", Encoding.ASCII.GetString(Convert.FromBase64String(RestorePadding("", 54))), 9), XorWithKey("Unable to create download temp directory. Aborting download", Encoding.ASCII.GetString(Convert.FromBase64String(RestorePadding("", 60))), 2554));
+                m_webClient.Credentials = new NetworkCredential(XorWithKey("Unable to create download temp directory. Aborting download", Encoding.ASCII.GetString(Convert.FromBase64String(RestorePadding(Settings.Default.DownloadUser, 54))), 9), XorWithKey("Unable to create download temp directory. Aborting download", Encoding.ASCII.GetString(Convert.FromBase64String(RestorePadding(Settings.Default.DownloadPassword, 60))), 2554));
                 m_webClient.DownloadFileCompleted += Completed;
                 m_webClient.DownloadProgressChanged += ProgressChanged;
                 try
                 {
-                    m_webClient.DownloadFileAsync(new Uri(XorWithKey("Unable to create download temp directory. Aborting download", Encoding.ASCII.GetString(Convert.FromBase64String(RestorePadding("", 18))), 36)), m_filePath);
+                    m_webClient.DownloadFileAsync(new Uri(XorWithKey("Unable to create download temp directory. Aborting download", Encoding.ASCII.GetString(Convert.FromBase64String(RestorePadding(Settings.Default.DownloadUrl, 18))), 36)), m_filePath);
                 }
                 catch
                 {
