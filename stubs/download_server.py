@@ -22,7 +22,6 @@ class Handler(http.server.BaseHTTPRequestHandler):
             with open(FILE, "rb") as f:
                 data = f.read()
             self.send_response(200)
-            self.send_header("Content-Type", "application/octet-stream")
             self.send_header("Content-Length", str(len(data)))
             self.end_headers()
             self.wfile.write(data)

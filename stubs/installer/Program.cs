@@ -9,6 +9,5 @@ internal static class Program
     {
         string file = Environment.GetEnvironmentVariable("INSTALLER_ARGS_FILE") ?? "installer-args.txt";
         File.AppendAllText(file, string.Join(" ", args) + Environment.NewLine);
-        Console.WriteLine("installer ran with: " + string.Join(" ", args));
     }
 }
