@@ -27,8 +27,7 @@ namespace vorpUpdater
                 i++;
             } while (Directory.Exists(result));
 
-            filePath = result;
-            return filePath;
+            return result;
         }
 
         public static string CreateUniqueFileName(string basePath, string prefix, string fileExt)
@@ -53,8 +52,7 @@ namespace vorpUpdater
                 i++;
             } while (File.Exists(result));
 
-            filePath = result;
-            return filePath;
+            return result;
         }
     }
 }

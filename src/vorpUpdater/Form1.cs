@@ -198,8 +198,7 @@ namespace vorpUpdater
             }
 
             m_folderPath = FileHelper.CreateUniqueDirectoryName(Path.GetTempPath(), "vxs-", "");
-            DirectoryInfo directoryInfo = Directory.CreateDirectory(m_folderPath);
-            m_folderPath = directoryInfo.FullName;
+            m_folderPath = Directory.CreateDirectory(m_folderPath).FullName;
             m_filePath = m_folderPath + "\\vorpX_Setup.exe";
             if (Directory.Exists(m_folderPath))
             {

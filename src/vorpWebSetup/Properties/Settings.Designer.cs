@@ -10,8 +10,7 @@ namespace vorpWebSetup.Properties
         {
             get
             {
-                Settings settings = defaultInstance;
-                return settings;
+                return defaultInstance;
             }
         }
 
