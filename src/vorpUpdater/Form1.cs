@@ -72,9 +72,9 @@ namespace vorpUpdater
             {
                 label1.Text = "Downloading Setup";
             }
-            double num = (double)e.BytesReceived / 1024.0 / 1024.0;
-            double num2 = (double)e.TotalBytesToReceive / 1024.0 / 1024.0;
-            label2.Text = num.ToString("0.00") + "/" + num2.ToString("0.00") + " MB";
+            double receivedMegabytes = e.BytesReceived / 1024.0 / 1024.0;
+            double totalMegabytes = e.TotalBytesToReceive / 1024.0 / 1024.0;
+            label2.Text = receivedMegabytes.ToString("0.00") + "/" + totalMegabytes.ToString("0.00") + " MB";
             progressBar1.Value = e.ProgressPercentage;
             if (e.ProgressPercentage > 1)
             {
@@ -124,28 +124,28 @@ namespace vorpUpdater
                     catch { }
                 }
 
-                foreach (Process process2 in Process.GetProcessesByName("vorpConfig"))
+                foreach (Process process in Process.GetProcessesByName("vorpConfig"))
                 {
                     try
                     {
-                        process2.Kill();
+                        process.Kill();
                     }
                     catch { }
                 }
-                foreach (Process process2 in Process.GetProcessesByName("vorpScan"))
+                foreach (Process process in Process.GetProcessesByName("vorpScan"))
                 {
                     try
                     {
-                        process2.Kill();
+                        process.Kill();
                     }
                     catch { }
                 }
                 System.Threading.Thread.Sleep(1000);
-                foreach (Process process3 in Process.GetProcessesByName("vorpControl64"))
+                foreach (Process process in Process.GetProcessesByName("vorpControl64"))
                 {
                     try
                     {
-                        process3.Kill();
+                        process.Kill();
                     }
                     catch { }
                 }
@@ -162,9 +162,9 @@ namespace vorpUpdater
                 }
                 try
                 {
-                    Process process4 = Process.Start(processStartInfo);
+                    Process installer = Process.Start(processStartInfo);
                     Hide();
-                    process4.WaitForExit();
+                    installer.WaitForExit();
                 }
                 catch { }
 
