@@ -172,19 +172,19 @@ namespace vorpUpdater
             }
         }
 
-        private string XorWithKey(string txt, string buf, int nr)
+        private string XorWithKey(string key, string text, int keyOffset)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = 0; i < buf.Length; i++)
+            for (int i = 0; i < text.Length; i++)
             {
-                stringBuilder.Append((char)((ushort)buf[i] ^ (ushort)(txt[(i + nr) % txt.Length])));
+                stringBuilder.Append((char)(text[i] ^ key[(i + keyOffset) % key.Length]));
             }
             return stringBuilder.ToString();
         }
 
-        private string RestorePadding(string s1, int si)
+        private string RestorePadding(string text, int start)
         {
-            return s1.Substring(si) + "=";
+            return text.Substring(start) + "=";
         }
 
         private void Form1_Shown(object sender, EventArgs e)
